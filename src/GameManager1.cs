@@ -256,6 +256,7 @@ public class GameManager1 : MonoBehaviour {
                     // 0..Levels.Length-2 and the last Levels entry is never picked here.
                     int b = Random.Range(0, totalstops);
                     totalstops = Levels.Length - 1;
+                    currentstop++;
                     thisstop = (GameObject)Instantiate(Busstopprefb, Levels[b].transform.position, Levels[b].transform.rotation);
                     GameObject child = thisstop.transform.GetChild(0).GetChild(Random.Range(0, thisstop.transform.childCount - 1)).gameObject;
                     child.SetActive(true);
