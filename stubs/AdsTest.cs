@@ -11,7 +11,7 @@ public class AdsTest
 
     public static void _ShowAdmobIntertitial()
     {
-        MonoBehaviour.print("ads: no ad network, interstitial not shown");
+        ShowUnityAdWhenReady();
     }
 
     public static void ShowUnityRewardedvideo()

@@ -63,8 +63,11 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Component
         {
             foreach (GameObject gameObject in Engine.objects)
-                if (gameObject.activeInHierarchy && gameObject.GetComponent<T>() != null)
-                    return gameObject.GetComponent<T>();
+            {
+                T found = gameObject.GetComponent<T>();
+                if (found != null && gameObject.activeInHierarchy)
+                    return found;
+            }
             return null;
         }
     }
