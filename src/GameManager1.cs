@@ -105,6 +105,7 @@ public class GameManager1 : MonoBehaviour {
         playercollision = false;
         passengerin = 0;
         passengercount = 0;
+        x = 0;
         anytri = false;
         Disablecontrol.SetActive(true);
         Disablemap.SetActive(true);
@@ -177,6 +178,7 @@ public class GameManager1 : MonoBehaviour {
         RCCcam.SetActive(true);
          FindObjectOfType<RCC_Camera>().cameraMode = RCC_Camera.CameraMode.ORBIT;
         Passengerseatsystem1.vehbool = true;
+        Passengerseatsystem1.getseat = false;
        
         currentstop = 0;
         totalstops = Levels.Length-1;
@@ -277,6 +279,9 @@ public class GameManager1 : MonoBehaviour {
                 else if (currentstop == totalstops)
                 {
                     Footsteps.SetActive(false);
+                    // Boarding ends here, or the stop's last passenger would complete the level
+                    // again.
+                    Passengerseatsystem1.getseat = false;
                     comp = true;
                 }
             }
@@ -493,6 +498,10 @@ public class GameManager1 : MonoBehaviour {
             Musicbtn.GetComponent<Image>().overrideSprite = off;
             PlayerPrefs.SetInt("music",  0);
             Musicobj.SetActive(false);
+            if (PlayerPrefs.GetInt("sound", 1) == 0)
+            {
+                AudioListener.volume = 0;
+            }
         } else if (PlayerPrefs.GetInt("music", 1) == 0) {
             Musicbtn.GetComponent<Image>().overrideSprite = on;
             PlayerPrefs.SetInt("music",  1);
@@ -550,6 +559,7 @@ public class GameManager1 : MonoBehaviour {
             iTween.MoveTo(Lifepnl, iTween.Hash("x", paneltoploc.transform.position.x, "y", paneltoploc.transform.position.y, "easeType", "spring", "time", 1, "Delay", 0));
             StartCoroutine(Panelclosedelay());
             brakes.GetComponent<RCC_UIController>().pressing = false;
+            vehicles[carindex].SetActive(true);
         }
         else
         {
@@ -829,7 +839,9 @@ public class GameManager1 : MonoBehaviour {
                     totalscore = (int)(coinsint + ftime + Random.Range(3000, 3500));
                 }
             }
-            PlayerPrefs.SetInt("coins", PlayerPrefs.GetInt("coins", 0) + totalscore);
+            // Completefun or Failfun has already added the level coins, so only the rest of the
+            // total is added here.
+            PlayerPrefs.SetInt("coins", PlayerPrefs.GetInt("coins", 0) + totalscore - coinsint);
             coinvalue = PlayerPrefs.GetInt("lvlcoins", 0);
         }
         // This body runs at most once per call, because it clears scorebool straight away.

@@ -16,10 +16,8 @@ public class GameTests
     {
         PlayerPrefs.DeleteAll();
         // Statics that Start leaves alone, as Unity keeps them across scene loads.
-        GameManager1.x = 0;
         GameManager1.lvlno = 0;
         GameManager1.indicator = false;
-        Passengerseatsystem1.getseat = false;
         Program.Begin();
         game = Program.game;
     }
@@ -147,14 +145,19 @@ public class GameTests
     }
 
     [Fact]
-    public void ServingTheLastStopCompletesTheLevel()
+    public void ServingTheLastStopCompletesTheLevelOnce()
     {
-        Do("wait 2.1");
+        Do("prefs coins 1000", "wait 2.1");
         game.currentstop = game.totalstops;
         Do("drive");
         Assert.True(GameManager1.Laststop);
         Do("Dooraction", "wait 4");
         Assert.True(game.panels[1].activeSelf);
+        Do("wait 2");
+        Assert.Equal(1000 + int.Parse(game.totalrewardtxt.text), PlayerPrefs.GetInt("coins"));
+        // The next level counts its first stop's passengers afresh.
+        Do("Next");
+        Assert.Equal(0, GameManager1.x);
     }
 
     [Fact]
@@ -180,7 +183,7 @@ public class GameTests
         Assert.Null(GameObject.FindWithTag("Player"));
         Assert.True(game.panels[2].activeSelf);
         Assert.Equal("-300", game.totalrewardtxt1.text);
-        Assert.Equal(1000 - 300 - 300, PlayerPrefs.GetInt("coins"));
+        Assert.Equal(1000 - 300, PlayerPrefs.GetInt("coins"));
     }
 
     [Fact]
@@ -266,6 +269,7 @@ public class GameTests
         Assert.Equal("", game.lifeerror.text);
         Assert.False(game.panels[4].activeSelf);
         Assert.False(game.brakes.GetComponent<RCC_UIController>().pressing);
+        Assert.True(game.vehicles[0].activeSelf);
     }
 
     [Fact]
@@ -283,7 +287,7 @@ public class GameTests
         PlayerPrefs.SetInt("lvlcoins", 40);
         Do("waitend", "wait 3");
         Assert.True(game.panels[1].activeSelf);
-        int total = PlayerPrefs.GetInt("coins") - 1000 - 40;
+        int total = PlayerPrefs.GetInt("coins") - 1000;
         // Level coins, about a second of time bonus and map 0's band of 1000 to 1499.
         Assert.InRange(total, 1040, 1540);
         Assert.True(game.hold);
@@ -317,9 +321,11 @@ public class GameTests
         Assert.Equal(1, Time.timeScale);
         Assert.False(GameManager1.anytri);
         game = Program.game;
-        Do("set anytri true", "Restart");
+        Do("set anytri true", "wait 2.1", "Dooraction", "wait 2.6", "Restart");
         Assert.NotSame(game, Program.game);
         Assert.False(GameManager1.anytri);
+        // The doors of the level left behind are not open in the new one.
+        Assert.False(Passengerseatsystem1.getseat);
         Assert.Contains("main menu", Screen("Home"));
         Assert.Equal(0, Application.loadedLevel);
         Assert.Null(GameObject.FindWithTag("Playerorg"));
