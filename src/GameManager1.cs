@@ -110,7 +110,6 @@ public class GameManager1 : MonoBehaviour {
         Disablecontrol.SetActive(true);
         Disablemap.SetActive(true);
         timevlap1 = 0f;
-        int b = 0, c = 0;
         giventime =  0;
 
         if (PlayerPrefs.GetInt("sound", 1) == 1) 
@@ -182,10 +181,9 @@ public class GameManager1 : MonoBehaviour {
        
         currentstop = 0;
         totalstops = Levels.Length-1;
-        int a = 1;
         // The first stop is always placed at Levels[1]. Requires a scene object tagged "Playerorg"
         // for the distance.
-        thisstop = (GameObject)Instantiate(Busstopprefb, Levels[a].transform.position, Levels[a].transform.rotation);
+        thisstop = (GameObject)Instantiate(Busstopprefb, Levels[1].transform.position, Levels[1].transform.rotation);
         GameObject child = thisstop.transform.GetChild(0).GetChild(Random.Range(0,thisstop.transform.childCount-1)).gameObject;
         child.SetActive(true);
         var dist = Vector3.Distance(player.transform.position, thisstop.transform.position);
@@ -405,8 +403,6 @@ public class GameManager1 : MonoBehaviour {
         // Minutes floor and seconds round. For example, 125.4 s shows "02 : 05". Once the clock
         // passes zero both parts go negative.
         int seconds = Mathf.RoundToInt(totalSeconds % 60f);
-
-        string formatedSeconds = seconds.ToString();
 
         min = minutes;
         sec = seconds;
@@ -776,23 +772,23 @@ public class GameManager1 : MonoBehaviour {
                 if (mapno == 0)
                 {
                     // On a fail the total is only the level coins, with no time or map bonus.
-                    totalscore = (int)(coinsint);
+                    totalscore = coinsint;
                 }
                 else if (mapno == 1)
                 {
-                    totalscore = (int)(coinsint);
+                    totalscore = coinsint;
                 }
                 else if (mapno == 2)
                 {
-                    totalscore = (int)(coinsint);
+                    totalscore = coinsint;
                 }
                 else if (mapno == 3)
                 {
-                    totalscore = (int)(coinsint);
+                    totalscore = coinsint;
                 }
                 else if (mapno == 4)
                 {
-                    totalscore = (int)(coinsint);
+                    totalscore = coinsint;
                 }
             }
             else if (!failtime)
@@ -867,8 +863,7 @@ public class GameManager1 : MonoBehaviour {
             Countersound.Play();
             if (coinvalue <= coincounter + 15)
             {
-                int value = (coinvalue - coincounter);
-                coincounter += value;
+                coincounter = coinvalue;
             }
             else
             {
@@ -883,8 +878,7 @@ public class GameManager1 : MonoBehaviour {
             {
                 if (sec <= secvalue + 15)
                 {
-                    int value = (sec - secvalue);
-                    secvalue += value;
+                    secvalue = sec;
                 }
                 else
                 {
@@ -899,8 +893,7 @@ public class GameManager1 : MonoBehaviour {
                 {
                     if (min <= minvalue + 2)
                     {
-                        int value = (min - minvalue);
-                        minvalue += value;
+                        minvalue = min;
                     }
                     else
                     {
@@ -915,8 +908,7 @@ public class GameManager1 : MonoBehaviour {
                     {
                         if (totalscore < scorecounter + 70)
                         {
-                            int value = (totalscore - scorecounter);
-                            scorecounter += value;
+                            scorecounter = totalscore;
                         }
                         else if (totalscore >= scorecounter + 70)
                         {
