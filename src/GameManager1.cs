@@ -123,23 +123,6 @@ public class GameManager1 : MonoBehaviour {
             AudioListener.volume = 0;
         }
         Time.timeScale = 1;
-        if(PlayerPrefs.GetInt("sound", 1) == 1) 
-        {
-           
-        }
-        else if (PlayerPrefs.GetInt("sound", 1) == 0) 
-        {
-            
-        }
-
-        if(PlayerPrefs.GetInt("music", 1) == 1) 
-        {
-           
-        }
-        else if (PlayerPrefs.GetInt("music", 1) == 0) 
-        {
-            
-        }
 
         // This runs last, so the listener stays audible unless sound and music are both off. It
         // overrides the volume set above.
@@ -223,8 +206,7 @@ public class GameManager1 : MonoBehaviour {
             // brake torque and the UI brake pressed. Dooraction saves the normal torque in Brake
             // before the first frame of this, so the dooropened == 2 branch can put it back.
             vehicles[carindex].GetComponent<RCC_CarControllerV3>().brakeTorque = 900000000000;
-            for (int i = 0; i <= 250; i++)
-                brakes.GetComponent<RCC_UIController>().pressing = true;
+            brakes.GetComponent<RCC_UIController>().pressing = true;
             print("opened");
         }
         else if(dooropened == 2)
@@ -322,7 +304,6 @@ public class GameManager1 : MonoBehaviour {
             if (!doorbtn.activeInHierarchy)
             {
                 brakes.GetComponent<RCC_UIController>().pressing = true;
-                brakes.GetComponent<RCC_UIController>().pressing = true;
                 doorbtn.SetActive(true);
                 if (currentstop == totalstops)
                 {
@@ -333,7 +314,6 @@ public class GameManager1 : MonoBehaviour {
         else if (dooron == 2)
         {
             dooron = 0;
-            brakes.GetComponent<RCC_UIController>().pressing = false;
             brakes.GetComponent<RCC_UIController>().pressing = false;
             if (doorbtn.activeInHierarchy)
             {
@@ -767,7 +747,6 @@ public class GameManager1 : MonoBehaviour {
             if (failtime)
             {
                 ftime = 0;
-                ftime = 0;
 
                 if (mapno == 0)
                 {
@@ -945,8 +924,6 @@ public class GameManager1 : MonoBehaviour {
         if (!RCCcam.activeInHierarchy)
         {
             dooropened = 1;  
-            brakes.GetComponent<RCC_UIController>().pressing = true;
-            brakes.GetComponent<RCC_UIController>().pressing = true;
             brakes.GetComponent<RCC_UIController>().pressing = true;
             // Read the torque here, in the same call that sets dooropened to 1 and before Update
             // first overrides it, so Brake holds the value from before the door opened.
