@@ -60,7 +60,7 @@ public class GameManager1 : MonoBehaviour {
     public int currentstop, totalstops;
     public static bool inout;
     public static int pickanddrop;
-    private int collissionshit;
+    private int collisionhits;
     public static bool Laststop;
     public GameObject Footsteps;
     public GameObject Horn;
@@ -273,8 +273,8 @@ public class GameManager1 : MonoBehaviour {
             // hit raises fail, because the check is == 3.
             PlayerPrefs.SetInt("lvlcoins",  PlayerPrefs.GetInt("lvlcoins", 0) - 100);
             Finepannel.SetActive(true);
-            collissionshit++;
-            if (collissionshit == 3)
+            collisionhits++;
+            if (collisionhits == 3)
             {
                 fail = true;
             }
@@ -285,8 +285,8 @@ public class GameManager1 : MonoBehaviour {
             playercollision = false;
             PlayerPrefs.SetInt("lvlcoins", PlayerPrefs.GetInt("lvlcoins", 0) - 100);
             collisionpannel.SetActive(true);
-            collissionshit++;
-            if (collissionshit == 3)
+            collisionhits++;
+            if (collisionhits == 3)
             {
                 fail = true;
             }
@@ -415,7 +415,7 @@ public class GameManager1 : MonoBehaviour {
         Disablemap.SetActive(false);
         Disablecontrol.SetActive(false);
         iTween.MoveTo(Pausepnl, iTween.Hash("x", panelloc.transform.position.x, "y", panelloc.transform.position.y, "easeType", "spring", "time", 1, "Delay", 0));
-        StartCoroutine(Panelsdelay1());
+        StartCoroutine(Panelfreezedelay());
     }
     public void Setting()
     {
@@ -428,7 +428,7 @@ public class GameManager1 : MonoBehaviour {
         Disablecontrol.SetActive(false);
         panels[3].SetActive(true);
         iTween.MoveTo(Playsetting, iTween.Hash("x", panelloc.transform.position.x, "y", panelloc.transform.position.y, "easeType", "spring", "time", 1, "Delay", 0));
-        StartCoroutine(Panelsdelay1());
+        StartCoroutine(Panelfreezedelay());
         if(PlayerPrefs.GetInt("sound", 1) == 1) {
             Soundbtn.GetComponent<Image>().overrideSprite = on;
         }
@@ -517,7 +517,7 @@ public class GameManager1 : MonoBehaviour {
         Btnclicksound.Play();
         panels[4].SetActive(true);
         iTween.MoveTo(Lifepnl, iTween.Hash("x", panelloc.transform.position.x, "y", panelloc.transform.position.y, "easeType", "spring", "time", 1, "Delay", 0));
-        StartCoroutine(Panelsdelay1());
+        StartCoroutine(Panelfreezedelay());
     }
     public void videolife() {
         Btnclicksound.Play();
@@ -697,7 +697,7 @@ public class GameManager1 : MonoBehaviour {
         }
         StartCoroutine(Panelsdelay());
     }
-    IEnumerator Panelsdelay1()
+    IEnumerator Panelfreezedelay()
     {
         
         // WaitForSeconds uses scaled time, so the 1 s slide finishes before the game freezes.
