@@ -18,7 +18,6 @@ public class GameManager1 : MonoBehaviour {
     float timevlap;
     public int[] intime;
     int giventime;
-    int tcoins;
     public static bool comp, fail, life;
     public static int lvlno, mapno;
     public GameObject Soundbtn, Musicbtn;
@@ -29,7 +28,7 @@ public class GameManager1 : MonoBehaviour {
     public Text lifeerror;
     int coinsint, timeint;
     bool failtime;
-    float ftime, fcoins;
+    float ftime;
     int timeoflap;
     int totalscore;
     public string timetaken;
@@ -70,8 +69,6 @@ public class GameManager1 : MonoBehaviour {
     public GameObject thisstop;
     public static bool passengerval;
     int dooropened;
-    float clicktime;
-    float timevlap1;
     float Brake;
     int min, sec;
     bool skip;
@@ -109,7 +106,6 @@ public class GameManager1 : MonoBehaviour {
         anytri = false;
         Disablecontrol.SetActive(true);
         Disablemap.SetActive(true);
-        timevlap1 = 0f;
         giventime =  0;
 
         if (PlayerPrefs.GetInt("sound", 1) == 1) 
